@@ -5,10 +5,11 @@ using System.IO;
 using System.Net;
 using System.Text;
 using System.Web.Script.Serialization;
+using AtlasPlatform;
 
 namespace AtlasPlatform
 {
-    public struct AiChatReply
+    public struct AtlasAiResult
     {
         public bool Success;
         public string Reply;

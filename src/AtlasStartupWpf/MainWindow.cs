@@ -351,8 +351,9 @@ namespace AtlasStartupWpf
                 ReadSignature(it);
                 // The key must be built exactly like the one UndoStore records, source and key
                 // name joined by "||". A different separator here would mean no entry is ever
-                // flagged as having come back.
-                it.CameBack = comeBack.Contains(it.Source + "||" + it.KeyName);
+                // flagged as having come back. A turn-off is recorded under KeyNameForApproved (a
+                // Startup-folder file name alone), a delete with backup under the full KeyName.
+                it.CameBack = comeBack.Contains(it.Source + "||" + it.KeyName) || comeBack.Contains(it.Source + "||" + it.KeyNameForApproved());
                 Judge(it, installed);
                 // Disabled entries are never counted as noisy, so they never raise the score
                 // penalty or appear in the "interrupt you" list.

@@ -64,6 +64,15 @@ namespace AtlasStartupWpf
         public bool HasDependents { get; set; }        // มีบริการย่อยผูกอยู่ (ปิดแม่แล้วลูกกลับมา)
     }
 
+    // One row of the program database (ProgramDb).
+    public class DbEntry
+    {
+        public string Name { get; set; }
+        public string Level { get; set; }              // E K D U B O
+        public string What { get; set; }
+        public string IfOff { get; set; }
+    }
+
     // One removal record
     public class UndoEntry
     {
