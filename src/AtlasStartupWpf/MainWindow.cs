@@ -275,13 +275,14 @@ namespace AtlasStartupWpf
                     _scanNote = note;
                     _itemsLoaded = true;
                     _refreshing = false;
+                    // Health is reported only now that this snapshot is swapped in, so the score is
+                    // the new scan's. It is sent on a separate pool thread, so a slow Guardian
+                    // connection never delays the page update below.
+                    ThreadPool.QueueUserWorkItem(delegate { SendStartupHealth(next); });
                     if (!string.IsNullOrEmpty(targetView)) NavigateTo(targetView);
                     else NavigateTo(_currentView);
                     RefreshAiWidget();
                 });
-                // Health is reported from the snapshot captured by this worker, on a separate pool
-                // thread, so a slow Guardian connection never delays the UI update above.
-                ThreadPool.QueueUserWorkItem(delegate { SendStartupHealth(next); });
             });
         }
 
