@@ -27,7 +27,9 @@ namespace AtlasStartupWpf {
             return d;
         }
 
-        public static List<UndoEntry> Load() {
+        // forWrite: a journal that exists but cannot be read (locked by another process) gives
+        // null, so Add and MarkRestored write nothing instead of replacing it.
+        public static List<UndoEntry> Load(bool forWrite = false) {
             try {
                 string p = JournalPath();
                 if (!File.Exists(p)) return new List<UndoEntry>();
@@ -35,9 +37,11 @@ namespace AtlasStartupWpf {
                 // An empty or whitespace file counts as an empty journal rather than a parse
                 // error.
                 if (string.IsNullOrWhiteSpace(json)) return new List<UndoEntry>();
-                var r = new JavaScriptSerializer().Deserialize<List<UndoEntry>>(json);
+                // Same 8 MB limit as Save, so every journal Save writes reads back.
+                var r = new JavaScriptSerializer { MaxJsonLength = 8 * 1024 * 1024 }.Deserialize<List<UndoEntry>>(json);
                 return r ?? new List<UndoEntry>();
-            } catch { return new List<UndoEntry>(); }
+            } catch (IOException) { return forWrite ? null : new List<UndoEntry>(); }
+            catch { return new List<UndoEntry>(); }
         }
 
         public static void Save(List<UndoEntry> list) {
@@ -50,7 +54,8 @@ namespace AtlasStartupWpf {
         }
 
         public static void Add(UndoEntry e) {
-            var l = Load();
+            var l = Load(true);
+            if (l == null) return;
             l.Insert(0, e); // newest first
             // keep the journal bounded (newest 500)
             if (l.Count > 500) l = l.Take(500).ToList();
@@ -58,7 +63,8 @@ namespace AtlasStartupWpf {
         }
 
         public static void MarkRestored(string id) {
-            var l = Load();
+            var l = Load(true);
+            if (l == null) return;
             // Marks every entry with a matching id, not just the first; an unknown id still
             // rewrites the file unchanged.
             foreach (var x in l) if (x.Id == id) x.Restored = true;

@@ -42,6 +42,16 @@ namespace AtlasStartupWpf.Tests
         }
 
         [Fact]
+        public void JournalPastTheSerializersDefaultLengthStillReadsBack()
+        {
+            List<UndoEntry> big = Enumerable.Range(0, 300).Select(i => Entry("old" + i, "HKCU_RUN", "k" + i)).ToList();
+            big.ForEach(x => x.Value = new string('x', 8000));
+            UndoStore.Save(big);
+            UndoStore.Add(Entry("new", "HKCU_RUN", "n"));
+            Assert.Equal(301, UndoStore.Load().Count);
+        }
+
+        [Fact]
         public void EmptyOrBrokenJournalReadsAsEmpty_AndIsReplaced()
         {
             File.WriteAllText(Journal, "  ");
