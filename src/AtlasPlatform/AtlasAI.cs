@@ -62,7 +62,8 @@ namespace AtlasStartupWpf
         {
             // Each call reads and rewrites the whole file, so two writers can lose each other's
             // changes; the last save wins.
-            var mem = Load();
+            var mem = Load(true);
+            if (mem == null) return;
             mem[_appId + "." + key] = value;
             Save(mem);
         }
@@ -88,7 +89,8 @@ namespace AtlasStartupWpf
         /// <summary>ลบความจำ 1 รายการ ของ app ตัวเอง</summary>
         public static void Forget(string key)
         {
-            var mem = Load();
+            var mem = Load(true);
+            if (mem == null) return;
             mem.Remove(_appId + "." + key);
             Save(mem);
         }
@@ -127,10 +129,11 @@ namespace AtlasStartupWpf
         static string MemFile { get { return Path.Combine(MemDir, "memory.json"); } }
 
         /// <summary>
-        /// Any read or parse failure gives an empty map, and the next Save then overwrites the
-        /// unreadable file.
+        /// A parse failure gives an empty map, and the next Save then overwrites the unreadable
+        /// file. A read failure (another app is writing the file) gives an empty map too, but null
+        /// when forWrite is set, so Remember and Forget then write nothing.
         /// </summary>
-        static Dictionary<string, string> Load()
+        static Dictionary<string, string> Load(bool forWrite = false)
         {
             try
             {
@@ -139,6 +142,7 @@ namespace AtlasStartupWpf
                 var s = new JavaScriptSerializer();
                 return s.Deserialize<Dictionary<string, string>>(json) ?? new Dictionary<string, string>();
             }
+            catch (IOException) { return forWrite ? null : new Dictionary<string, string>(); }
             catch { return new Dictionary<string, string>(); }
         }
 

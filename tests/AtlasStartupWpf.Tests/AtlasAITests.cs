@@ -57,5 +57,18 @@ namespace AtlasStartupWpf.Tests
             Assert.Equal("desk-7", AtlasAI.Recall("pc"));
             Assert.Single(AtlasAI.GetAllMemory());
         }
+
+        [Fact]
+        public void MemoryBusyWithAnotherWriterIsNotOverwritten()
+        {
+            AtlasAI.Initialize("app-a");
+            AtlasAI.Remember("pc", "desk-7");
+            using (new FileStream(MemFile, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+            {
+                AtlasAI.Remember("os", "win11");
+                AtlasAI.Forget("pc");
+            }
+            Assert.Equal("desk-7", AtlasAI.Recall("pc"));
+        }
     }
 }
