@@ -1249,38 +1249,44 @@ namespace AtlasStartupWpf
         }
 
         /// <summary>
-        /// Same per-method logic as RestoreEntry, but a failing entry is skipped silently and stays
-        /// pending, so the loop always finishes. Only one rescan runs, after the loop.
+        /// Same per-method logic as RestoreEntry, but a failing entry is skipped and stays pending,
+        /// so the loop always finishes; the status then counts what was put back. Only one rescan
+        /// runs, after the loop.
         /// </summary>
         void RestoreAll()
         {
             List<UndoEntry> pend = UndoStore.Load().Where(x => !x.Restored).ToList();
             if (pend.Count == 0) { SetBottomStatus(T("Nothing to restore.", "ไม่มีรายการให้คืนค่า")); return; }
             if (MessageBox.Show(T("Put every change back the way it was?", "คืนค่าทุกอย่างกลับเป็นเหมือนเดิมไหม?") + "\n\n" + pend.Count + T(" item(s) will be restored.", " รายการจะถูกคืนค่า"), AppName, MessageBoxButton.YesNo, MessageBoxImage.Question) != MessageBoxResult.Yes) return;
+            int done = 0;
             foreach (UndoEntry e in pend)
             {
                 try
                 {
-                    // A refused start-mode or approved-store change skips MarkRestored, so that
-                    // entry stays on the Undo page as pending.
+                    // A refused start-mode or approved-store change, a missing backup or a registry
+                    // key that cannot be opened skips MarkRestored, so that entry stays pending.
                     if (e.Method == "servicemode") { if (!SetServiceStartMode(e.KeyName, true)) continue; }
                     else if (e.Method == "approved") { if (!Approved.SetEnabled(e.Source, e.KeyName, true)) continue; }
                     else if (e.Source == "FOLDER_USER" || e.Source == "FOLDER_ALL")
                     {
                         string bk = System.Linq.Enumerable.FirstOrDefault(Directory.GetFiles(UndoStore.BackupDir(), e.Id + "_*"));
-                        if (bk != null) File.Move(bk, e.KeyName);
+                        if (bk == null) continue;
+                        File.Move(bk, e.KeyName);
                     }
                     else
                     {
                         RegistryKey root = (e.Source == "HKCU_RUN" || e.Source == "HKCU_RUNONCE") ? Registry.CurrentUser : Registry.LocalMachine;
                         string path = RegPathFor(e.Source);
-                        if (path != null) using (RegistryKey k = root.OpenSubKey(path, true)) { if (k != null) k.SetValue(e.KeyName, e.Value ?? "", RegistryValueKind.String); }
+                        if (path == null) continue;
+                        using (RegistryKey k = root.OpenSubKey(path, true)) { if (k == null) continue; k.SetValue(e.KeyName, e.Value ?? "", RegistryValueKind.String); }
                     }
                     UndoStore.MarkRestored(e.Id);
+                    done++;
                 }
                 catch { }
             }
-            SetBottomStatus(T("All changes restored.", "คืนค่าทุกอย่างเรียบร้อยแล้ว"));
+            if (done == pend.Count) SetBottomStatus(T("All changes restored.", "คืนค่าทุกอย่างเรียบร้อยแล้ว"));
+            else SetBottomStatus(T("Restored ", "คืนค่าแล้ว ") + done + T(" of ", " จาก ") + pend.Count + T(". The rest could not be put back and stay on the Undo page.", " รายการ ที่เหลือคืนค่าไม่สำเร็จและยังอยู่ในหน้าคืนค่า"));
             RefreshItemsAsync("Undo");
         }
 
