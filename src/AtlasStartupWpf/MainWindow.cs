@@ -906,6 +906,7 @@ namespace AtlasStartupWpf
                     // Several explorer processes can run at once, so the earliest start time is
                     // used.
                     try { if (p.StartTime < t) t = p.StartTime; } catch { }
+                    p.Dispose();
                 }
             }
             catch { }
@@ -980,6 +981,7 @@ namespace AtlasStartupWpf
                 // it was timed.
                 if (it.Source == "SERVICE" && it.Running) it.SlowsExit = true;
             }
+            foreach (System.Diagnostics.Process p in all) p.Dispose();
         }
 
         /// <summary>
