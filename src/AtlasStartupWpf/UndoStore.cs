@@ -20,6 +20,8 @@ namespace AtlasStartupWpf {
             return d;
         }
         static string JournalPath() { return Path.Combine(Dir(), "undo-journal.json"); }
+        // Save writes and Load reads with this one length limit, so every journal written reads back.
+        const int MaxJsonLength = 8 * 1024 * 1024;
 
         public static string BackupDir() {
             string d = Path.Combine(Dir(), "backup");
@@ -37,8 +39,7 @@ namespace AtlasStartupWpf {
                 // An empty or whitespace file counts as an empty journal rather than a parse
                 // error.
                 if (string.IsNullOrWhiteSpace(json)) return new List<UndoEntry>();
-                // Same 8 MB limit as Save, so every journal Save writes reads back.
-                var r = new JavaScriptSerializer { MaxJsonLength = 8 * 1024 * 1024 }.Deserialize<List<UndoEntry>>(json);
+                var r = new JavaScriptSerializer { MaxJsonLength = MaxJsonLength }.Deserialize<List<UndoEntry>>(json);
                 return r ?? new List<UndoEntry>();
             } catch (IOException) { return forWrite ? null : new List<UndoEntry>(); }
             catch { return new List<UndoEntry>(); }
@@ -48,7 +49,7 @@ namespace AtlasStartupWpf {
             try {
                 // The serializer's default length limit is lower; raised to 8 MB so a full
                 // 500-entry journal still writes.
-                var ser = new JavaScriptSerializer(); ser.MaxJsonLength = 8 * 1024 * 1024;
+                var ser = new JavaScriptSerializer(); ser.MaxJsonLength = MaxJsonLength;
                 File.WriteAllText(JournalPath(), ser.Serialize(list), System.Text.Encoding.UTF8);
             } catch { }
         }
