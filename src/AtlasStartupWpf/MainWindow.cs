@@ -436,10 +436,10 @@ namespace AtlasStartupWpf
                     bool logon = xml.IndexOf("<LogonTrigger", StringComparison.OrdinalIgnoreCase) >= 0;
                     bool boot = xml.IndexOf("<BootTrigger", StringComparison.OrdinalIgnoreCase) >= 0;
                     if (!logon && !boot) continue;
-                    // Tag returns "" when the tag is missing, so the comparison with "false" is
+                    // XmlTagText returns "" when the tag is missing, so the comparison with "false" is
                     // safe.
-                    if (Tag(xml, "Enabled").Equals("false", StringComparison.OrdinalIgnoreCase)) continue;
-                    string cmd = Tag(xml, "Command");
+                    if (XmlTagText(xml, "Enabled").Equals("false", StringComparison.OrdinalIgnoreCase)) continue;
+                    string cmd = XmlTagText(xml, "Command");
                     if (cmd.Length == 0) continue;
                     // Only the first <Command> is read. Its arguments live in a separate tag and
                     // are not part of the entry's path.
@@ -485,7 +485,7 @@ namespace AtlasStartupWpf
         /// Returns the text between the first &lt;tag&gt; and the matching &lt;/tag&gt; that
         /// follows it, or "" when either tag is missing. The tag must have no attributes.
         /// </summary>
-        string Tag(string xml, string tag)
+        string XmlTagText(string xml, string tag)
         {
             try
             {
