@@ -1580,9 +1580,8 @@ namespace AtlasStartupWpf
             g.Children.Add(t2);
 
             StackPanel ac = new StackPanel { Orientation = Orientation.Horizontal, VerticalAlignment = VerticalAlignment.Center };
-            StartupItem itCap = it;
             // Essential rows never get a button here, even when CanAct is true.
-            if (it.CanAct && it.Verdict != V_Essential) ac.Children.Add(SmallButton(T("Turn off", "ปิด"), "#f59e0b", delegate { DisableItem(itCap); }));
+            if (it.CanAct && it.Verdict != V_Essential) ac.Children.Add(SmallButton(T("Turn off", "ปิด"), "#f59e0b", delegate { DisableItem(it); }));
             Grid.SetColumn(ac, 3);
             g.Children.Add(ac);
 
@@ -1725,10 +1724,7 @@ namespace AtlasStartupWpf
                 }
                 else
                 {
-                    // The entry is copied to a local first, so each button's handler keeps its own
-                    // row.
-                    UndoEntry cap = e;
-                    Button bRow = SmallButton(T("Put it back", "คืนค่า"), "#22c55e", delegate { RestoreEntry(cap); });
+                    Button bRow = SmallButton(T("Put it back", "คืนค่า"), "#22c55e", delegate { RestoreEntry(e); });
                     bRow.VerticalAlignment = VerticalAlignment.Center;
                     Grid.SetColumn(bRow, 1); g.Children.Add(bRow);
                 }
@@ -1866,7 +1862,6 @@ namespace AtlasStartupWpf
             g.Children.Add(badge);
 
             StackPanel actions = new StackPanel { Orientation = Orientation.Horizontal, Margin = new Thickness(10, 0, 0, 0), VerticalAlignment = VerticalAlignment.Center };
-            StartupItem itCap = it;
             // Rows that are already switched off get no action button at all.
             if (!it.Disabled)
             {
@@ -1876,14 +1871,14 @@ namespace AtlasStartupWpf
                 if (it.CanAct && it.Verdict != V_Essential)
                 {
                     string label = it.Source == "SERVICE" ? T("Start only when needed", "เริ่มเมื่อต้องใช้") : (it.Ghost == G_Orphan ? T("Remove", "ลบทิ้ง") : T("Turn off", "ปิด"));
-                    actions.Children.Add(SmallButton(label, it.Ghost == G_Orphan ? "#ef4444" : "#f59e0b", delegate { DisableItem(itCap); }));
+                    actions.Children.Add(SmallButton(label, it.Ghost == G_Orphan ? "#ef4444" : "#f59e0b", delegate { DisableItem(it); }));
                 }
                 else if (it.Source == "SERVICE")
                 {
                     // We will not flip another program's service to Disabled — that can
                     // quietly stop printing, networking or backup. Manual is the safe end
                     // of the same control, and this says so instead of a dead greyed button.
-                    actions.Children.Add(SmallButton(T("Show me how", "บอกวิธีทำ"), "#38bdf8", delegate { GuideToServices(itCap); }));
+                    actions.Children.Add(SmallButton(T("Show me how", "บอกวิธีทำ"), "#38bdf8", delegate { GuideToServices(it); }));
                 }
                 else if (it.Source == "TASK")
                 {
