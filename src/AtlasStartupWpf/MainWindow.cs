@@ -1213,7 +1213,7 @@ namespace AtlasStartupWpf
                 {
                     // The backup is found again through the id prefix written by DeleteWithBackup.
                     // If it is missing, the restore fails and the entry stays pending.
-                    string bk = System.Linq.Enumerable.FirstOrDefault(Directory.GetFiles(UndoStore.BackupDir(), e.Id + "_*"));
+                    string bk = Directory.GetFiles(UndoStore.BackupDir(), e.Id + "_*").FirstOrDefault();
                     if (bk == null) throw new Exception(T("Backup file not found.", "ไม่พบไฟล์สำรอง"));
                     File.Move(bk, e.KeyName);
                 }
@@ -1271,7 +1271,7 @@ namespace AtlasStartupWpf
                     else if (e.Method == "approved") { if (!Approved.SetEnabled(e.Source, e.KeyName, true)) continue; }
                     else if (e.Source == "FOLDER_USER" || e.Source == "FOLDER_ALL")
                     {
-                        string bk = System.Linq.Enumerable.FirstOrDefault(Directory.GetFiles(UndoStore.BackupDir(), e.Id + "_*"));
+                        string bk = Directory.GetFiles(UndoStore.BackupDir(), e.Id + "_*").FirstOrDefault();
                         if (bk == null) continue;
                         File.Move(bk, e.KeyName);
                     }
