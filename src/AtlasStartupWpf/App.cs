@@ -1,12 +1,6 @@
 using System;
 using System.IO;
-using System.Management;
-using System.Net.NetworkInformation;
-using System.Security.Principal;
-using System.Web.Script.Serialization;
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Threading;
 
 
 namespace AtlasStartupWpf {

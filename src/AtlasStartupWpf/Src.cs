@@ -1,9 +1,3 @@
-using System.Threading.Tasks;
-using System.Timers;
-using System.Web.Script.Serialization;
-using System.Windows;
-using System.Windows.Controls;
-
 namespace AtlasStartupWpf {
     /// <summary>
     /// Source tags for startup items; the values are plain strings, so they must match whatever is
