@@ -787,7 +787,7 @@ namespace AtlasStartupWpf
 
         /// <summary>
         /// Decides verdict, colour, ghost tag and rank for one row, in a fixed order where the
-        /// first match wins:
+        /// first match wins, as the numbered steps below show.
         /// </summary>
         void Judge(StartupItem it, HashSet<string> installed)
         {
