@@ -310,7 +310,7 @@ namespace AtlasStartupWpf
         List<StartupItem> Scan(out string note)
         {
             List<StartupItem> list = new List<StartupItem>();
-            HashSet<string> installed = InstalledPublishers();
+            HashSet<string> installed = InstalledProgramNames();
             HashSet<string> comeBack = UndoStore.DisabledKeys();
             int admFail = 0;
 
@@ -734,7 +734,7 @@ namespace AtlasStartupWpf
         /// Collects lowercased DisplayName values from the machine (64-bit and 32-bit) and per-user
         /// uninstall keys. Matching is case-insensitive, and keys that cannot be read are skipped.
         /// </summary>
-        HashSet<string> InstalledPublishers()
+        HashSet<string> InstalledProgramNames()
         {
             HashSet<string> set = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
             string[][] roots = new string[][]
