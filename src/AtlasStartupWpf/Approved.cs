@@ -18,7 +18,7 @@ namespace AtlasStartupWpf {
             return null; // other sources have no approval key
         }
 
-        static RegistryKey HiveFor(string source, bool writable) {
+        static RegistryKey ApprovalKeyFor(string source, bool writable) {
             // Only these sources live under HKLM; writing them needs rights to the machine hive,
             // otherwise the catch returns null.
             bool machine = (source == "HKLM_RUN" || source == "HKLM_RUN32" || source == "FOLDER_ALL");
@@ -35,7 +35,7 @@ namespace AtlasStartupWpf {
         // Does Windows currently have this entry switched off?
         public static bool IsDisabled(string source, string valueName) {
             try {
-                using (var k = HiveFor(source, false)) {
+                using (var k = ApprovalKeyFor(source, false)) {
                     // No key or no value means Windows has never toggled the entry, which reads as
                     // enabled.
                     if (k == null) return false;
@@ -53,7 +53,7 @@ namespace AtlasStartupWpf {
 
         public static bool SetEnabled(string source, string valueName, bool enabled) {
             try {
-                using (var k = HiveFor(source, true)) {
+                using (var k = ApprovalKeyFor(source, true)) {
                     if (k == null) return false;
                     // Always 12 bytes: flag byte, three zero bytes, then the 8-byte FILETIME at
                     // offset 4 left zero when enabling.
