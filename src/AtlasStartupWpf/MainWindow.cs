@@ -1191,45 +1191,53 @@ namespace AtlasStartupWpf
         }
 
         /// <summary>
-        /// Undoes one entry, chosen by Method first and by Source second. "servicemode" and
-        /// "approved" entries are undone by flipping a setting. Other entries are undone by putting
-        /// the folder file or registry value back. An entry is marked restored only when no step
-        /// threw.
+        /// Puts one journalled change back, chosen by Method first and by Source second.
+        /// "servicemode" and "approved" entries are undone by flipping a setting. Other entries are
+        /// undone by putting the folder file or registry value back. Throws, with the reason, when
+        /// the change cannot be put back.
+        /// </summary>
+        void PutBack(UndoEntry e)
+        {
+            if (e.Method == "servicemode")
+            {
+                if (!SetServiceStartMode(e.KeyName, true))
+                    throw new Exception(T("Windows refused to change the service back. Administrator rights are required.", "Windows ไม่ยอมให้เปลี่ยนบริการกลับ ต้องใช้สิทธิ์ผู้ดูแลระบบ"));
+            }
+            else if (e.Method == "approved")
+            {
+                if (!Approved.SetEnabled(e.Source, e.KeyName, true)) throw new Exception(T("Could not write the setting.", "เขียนค่ากลับไม่สำเร็จ"));
+            }
+            else if (e.Source == "FOLDER_USER" || e.Source == "FOLDER_ALL")
+            {
+                // The backup is found again through the id prefix written by DeleteWithBackup.
+                // If it is missing, the restore fails and the entry stays pending.
+                string bk = Directory.GetFiles(UndoStore.BackupDir(), e.Id + "_*").FirstOrDefault();
+                if (bk == null) throw new Exception(T("Backup file not found.", "ไม่พบไฟล์สำรอง"));
+                File.Move(bk, e.KeyName);
+            }
+            else
+            {
+                RegistryKey root = (e.Source == "HKCU_RUN" || e.Source == "HKCU_RUNONCE") ? Registry.CurrentUser : Registry.LocalMachine;
+                string path = RegPathFor(e.Source);
+                if (path == null) throw new Exception(T("Unsupported location.", "ยังไม่รองรับตำแหน่งนี้"));
+                using (RegistryKey k = root.OpenSubKey(path, true))
+                {
+                    if (k == null) throw new Exception(T("Cannot open the registry key for writing.", "เปิด registry เพื่อเขียนไม่ได้"));
+                    // The value is always written back as a plain string, using the command
+                    // text recorded when the entry was removed.
+                    k.SetValue(e.KeyName, e.Value ?? "", RegistryValueKind.String);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Undoes one entry. It is marked restored only when PutBack did not throw.
         /// </summary>
         void RestoreEntry(UndoEntry e)
         {
             try
             {
-                if (e.Method == "servicemode")
-                {
-                    if (!SetServiceStartMode(e.KeyName, true))
-                        throw new Exception(T("Windows refused to change the service back. Administrator rights are required.", "Windows ไม่ยอมให้เปลี่ยนบริการกลับ ต้องใช้สิทธิ์ผู้ดูแลระบบ"));
-                }
-                else if (e.Method == "approved")
-                {
-                    if (!Approved.SetEnabled(e.Source, e.KeyName, true)) throw new Exception(T("Could not write the setting.", "เขียนค่ากลับไม่สำเร็จ"));
-                }
-                else if (e.Source == "FOLDER_USER" || e.Source == "FOLDER_ALL")
-                {
-                    // The backup is found again through the id prefix written by DeleteWithBackup.
-                    // If it is missing, the restore fails and the entry stays pending.
-                    string bk = Directory.GetFiles(UndoStore.BackupDir(), e.Id + "_*").FirstOrDefault();
-                    if (bk == null) throw new Exception(T("Backup file not found.", "ไม่พบไฟล์สำรอง"));
-                    File.Move(bk, e.KeyName);
-                }
-                else
-                {
-                    RegistryKey root = (e.Source == "HKCU_RUN" || e.Source == "HKCU_RUNONCE") ? Registry.CurrentUser : Registry.LocalMachine;
-                    string path = RegPathFor(e.Source);
-                    if (path == null) throw new Exception(T("Unsupported location.", "ยังไม่รองรับตำแหน่งนี้"));
-                    using (RegistryKey k = root.OpenSubKey(path, true))
-                    {
-                        if (k == null) throw new Exception(T("Cannot open the registry key for writing.", "เปิด registry เพื่อเขียนไม่ได้"));
-                        // The value is always written back as a plain string, using the command
-                        // text recorded when the entry was removed.
-                        k.SetValue(e.KeyName, e.Value ?? "", RegistryValueKind.String);
-                    }
-                }
+                PutBack(e);
                 UndoStore.MarkRestored(e.Id);
                 SetBottomStatus(T("Restored: ", "คืนค่าแล้ว: ") + e.Name);
                 RefreshItemsAsync("Undo");
@@ -1251,9 +1259,9 @@ namespace AtlasStartupWpf
         }
 
         /// <summary>
-        /// Same per-method logic as RestoreEntry, but a failing entry is skipped and stays pending,
-        /// so the loop always finishes; the status then counts what was put back. Only one rescan
-        /// runs, after the loop.
+        /// Puts back every pending entry with PutBack, as RestoreEntry does, but a failing entry is
+        /// skipped and stays pending, so the loop always finishes; the status then counts what was
+        /// put back. Only one rescan runs, after the loop.
         /// </summary>
         void RestoreAll()
         {
@@ -1265,23 +1273,8 @@ namespace AtlasStartupWpf
             {
                 try
                 {
-                    // A refused start-mode or approved-store change, a missing backup or a registry
-                    // key that cannot be opened skips MarkRestored, so that entry stays pending.
-                    if (e.Method == "servicemode") { if (!SetServiceStartMode(e.KeyName, true)) continue; }
-                    else if (e.Method == "approved") { if (!Approved.SetEnabled(e.Source, e.KeyName, true)) continue; }
-                    else if (e.Source == "FOLDER_USER" || e.Source == "FOLDER_ALL")
-                    {
-                        string bk = Directory.GetFiles(UndoStore.BackupDir(), e.Id + "_*").FirstOrDefault();
-                        if (bk == null) continue;
-                        File.Move(bk, e.KeyName);
-                    }
-                    else
-                    {
-                        RegistryKey root = (e.Source == "HKCU_RUN" || e.Source == "HKCU_RUNONCE") ? Registry.CurrentUser : Registry.LocalMachine;
-                        string path = RegPathFor(e.Source);
-                        if (path == null) continue;
-                        using (RegistryKey k = root.OpenSubKey(path, true)) { if (k == null) continue; k.SetValue(e.KeyName, e.Value ?? "", RegistryValueKind.String); }
-                    }
+                    // An entry that cannot be put back throws past MarkRestored, so it stays pending.
+                    PutBack(e);
                     UndoStore.MarkRestored(e.Id);
                     done++;
                 }
